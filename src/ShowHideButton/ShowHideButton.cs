@@ -151,21 +151,21 @@ namespace Solvovik.HTMLControls
 					state = Page.Request.Params.Get(this.ClientID + "_CState");
 					if (state != null) 
 					{
-						output.Write("<input type=\"hidden\" name=\"" + this.ClientID + "_CState\" value=\"" + HttpUtility.HtmlAttributeEncode(state.ToString()) + "\">");
+						output.Write("<input type=\"hidden\" name=\"" + this.ClientID + "_CState\" id=\"" + this.ClientID + "_CState\" value=\"" + HttpUtility.HtmlAttributeEncode(state.ToString()) + "\">");
 					} 
 					else
 					{
-						output.Write("<input type=\"hidden\" name=\"" + this.ClientID + "_CState\" value=\"" + InitialState.ToString() + "\">");
+						output.Write("<input type=\"hidden\" name=\"" + this.ClientID + "_CState\" id=\"" + this.ClientID + "_CState\" value=\"" + InitialState.ToString() + "\">");
 					}
 				}
 				else
 				{
-					output.Write("<input type=\"hidden\" name=\"" + this.ClientID + "_CState\" value=\"" + InitialState.ToString() + "\">");
+					output.Write("<input type=\"hidden\" name=\"" + this.ClientID + "_CState\" id=\"" + this.ClientID + "_CState\" value=\"" + InitialState.ToString() + "\">");
 				}
 			} 
             else 
 			{
-				output.Write("<input type=\"hidden\" name=\"" + this.ClientID + "_CState\" value=\"" + InitialState.ToString() + "\">");
+				output.Write("<input type=\"hidden\" name=\"" + this.ClientID + "_CState\" id=\"" + this.ClientID + "_CState\" value=\"" + InitialState.ToString() + "\">");
 			}
 			base.Render(output);
 		}

@@ -38,7 +38,7 @@ namespace Solvovik.HTMLControls.Design
 			}
 			if (value.GetType() == typeof(string))
 			{
-				return (string)value;
+				return value;
 			}
 
 			throw base.GetConvertFromException(value);

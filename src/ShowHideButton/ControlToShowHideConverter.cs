@@ -66,11 +66,11 @@ namespace Solvovik.HTMLControls.Design
 						IEnumerator controls = ctlCollection.GetEnumerator();
 						while (controls.MoveNext())
 						{
-							Control c2 = (Control)controls.Current;
+							Control sibling = (Control)controls.Current;
 							// Controls shouldn't contain themselves in the first place.
-							if (c2.ID != name)
+							if (sibling.ID != name)
 							{
-								names.Add(c2.ID);
+								names.Add(sibling.ID);
 							}
 						}
 
